@@ -1,0 +1,6 @@
+namespace TrackpadHttpResponse
+{
+    public class InitHttp
+    {
+    }
+}

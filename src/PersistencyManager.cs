@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PersistencyManager : MonoBehaviour
+{
+    public QueueHttpController queueHttpController;
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using Xunit;
+
+public class ControlHeaderStateTests
+{
+    // The action window is at (200, 0, 0), 100 by 50, so its control bar spans y 20 to 30.
+    private static ControlWindowUi OpenActionWindowBar(Scene scene)
+    {
+        scene.gameManager.instantiateWindowController.InstantiateActionWindow("Search", new Vector3(200, 0, 0), "w1", "", true, new Vector3(100, 50, 1), null);
+        return scene.appWindow.actionWindows[0].controlWindow.controlWindowUi;
+    }
+
+    private static void MoveMouse(float x, float y)
+    {
+        Input.mousePosition = new Vector3(x, y, 0);
+        Engine.Frame();
+    }
+
+    [Fact]
+    public void Highlights_the_bar_under_the_mouse_and_puts_it_back_when_the_mouse_leaves()
+    {
+        using var scene = new Scene();
+        var bar = OpenActionWindowBar(scene);
+        var appBar = scene.appWindow.controlWindow.controlWindowUi;
+        MoveMouse(0, 0);
+        Assert.Equal((ControlWindowState.Default, ControlWindowState.Default), (appBar.controlWindowState, bar.controlWindowState));
+        MoveMouse(210, 25);
+        Assert.Equal(ControlWindowState.Hovered, bar.controlWindowState);
+        MoveMouse(200, 0);
+        Assert.Equal(ControlWindowState.Default, bar.controlWindowState);
+    }
+
+    [Fact]
+    public void Leaving_the_bar_while_a_rule_holds_a_window_shows_it_selected()
+    {
+        using var scene = new Scene();
+        var bar = OpenActionWindowBar(scene);
+        MoveMouse(210, 25);
+        scene.gameManager.mouseWindowRules.activeWindow = scene.appWindow;
+        MoveMouse(200, 0);
+        Assert.Equal(ControlWindowState.Selected, bar.controlWindowState);
+    }
+}
