@@ -4,11 +4,8 @@ using Xunit;
 public class ControlHeaderStateTests
 {
     // The action window is at (200, 0, 0), 100 by 50, so its control bar spans y 20 to 30.
-    private static ControlWindowUi OpenActionWindowBar(Scene scene)
-    {
-        scene.gameManager.instantiateWindowController.InstantiateActionWindow("Search", new Vector3(200, 0, 0), "w1", "", true, new Vector3(100, 50, 1), null);
-        return scene.appWindow.actionWindows[0].controlWindow.controlWindowUi;
-    }
+    private static ControlWindowUi OpenActionWindowBar(Scene scene) =>
+        scene.OpenActionWindow("Search", new Vector3(200, 0, 0)).controlWindow.controlWindowUi;
 
     private static void MoveMouse(float x, float y)
     {

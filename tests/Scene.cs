@@ -37,6 +37,13 @@ public sealed class Scene : IDisposable
         Pump(() => service.ClientCount == 1);
     }
 
+    /// <summary>Opens an action window of the app window, 100 by 50, with its title as its id.</summary>
+    public WindowEntity OpenActionWindow(string title, Vector3 position)
+    {
+        gameManager.instantiateWindowController.InstantiateActionWindow(title, position, title, "", true, new Vector3(100, 50, 1), null);
+        return appWindow.actionWindows[^1];
+    }
+
     public static string Message(string method, string result) =>
         $"{{\"jsonrpc\":\"2.0\",\"method\":\"{method}\",\"params\":{{\"subscription\":1,\"result\":{{{result}}}}}}}";
 

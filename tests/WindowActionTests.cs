@@ -6,12 +6,6 @@ public class WindowActionTests
     private static string Open(string title, string id, bool active) => Scene.Message("app_action",
         $$""" "action":"open","id":"{{id}}","title":"{{title}}","active":{{(active ? "true" : "false")}},"coordinates":[20,10],"size":[200,100,1],"content_resolution":[1280,720],"url":"https://example.org/" """);
 
-    private static WindowEntity OpenActionWindow(Scene scene, string title)
-    {
-        scene.gameManager.instantiateWindowController.InstantiateActionWindow(title, new Vector3(0, 0, 0), title, "", true, new Vector3(100, 50, 1), null);
-        return scene.appWindow.actionWindows[^1];
-    }
-
     [Fact]
     public void Opens_an_action_window_once_at_the_mouse_and_closes_it_by_title()
     {
@@ -36,7 +30,7 @@ public class WindowActionTests
     public void Search_closes_the_action_windows_and_saves_the_app_window_with_none()
     {
         using var scene = new Scene();
-        var actionWindow = OpenActionWindow(scene, "Search");
+        var actionWindow = scene.OpenActionWindow("Search", new Vector3(0, 0, 0));
         scene.Send(Scene.Message("app_action", """ "action":"search" """));
         Scene.Pump(() => scene.SavedActionWindowTitles() != null);
         Assert.Empty(scene.SavedActionWindowTitles());
@@ -48,7 +42,7 @@ public class WindowActionTests
     public void Close_saves_the_app_window_as_closed_then_closes_every_window_and_the_trackpad()
     {
         using var scene = new Scene();
-        var actionWindow = OpenActionWindow(scene, "Search");
+        var actionWindow = scene.OpenActionWindow("Search", new Vector3(0, 0, 0));
         scene.Send(Scene.Message("app_action", """ "action":"close" """));
         Scene.Pump(() => scene.appWindow == null);
         Scene.Pump(() => scene.SavedLayout() != null);
@@ -62,7 +56,7 @@ public class WindowActionTests
     public void SetWindowSettings_keeps_an_existing_app_id_and_the_guid_and_url_when_none_are_given()
     {
         using var scene = new Scene();
-        var window = OpenActionWindow(scene, "Notes");
+        var window = scene.OpenActionWindow("Notes", new Vector3(0, 0, 0));
         window.SetWindowSettings(window, "", "app-1", "", null, "https://example.org/a");
         window.SetWindowSettings(window, "space", "app-2", "", null, "");
         Assert.Equal(("space", "app-1", "Notes", "https://example.org/a", "Notes"),
