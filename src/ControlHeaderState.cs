@@ -34,6 +34,11 @@ public class ControlHeaderState : MonoBehaviour
             // before the null check below.
             if (currentWindowEntity != newControlWindow.windowEntity)
             {
+                // Moving straight from one bar onto another puts the previous one back.
+                if (currentWindowEntity != null)
+                {
+                    currentWindowEntity.controlWindow.controlWindowUi.SetDefaultButtons();
+                }
                 currentWindowEntity = newControlWindow.windowEntity;
             }
             // The hover buttons are set only on a state change, not again each frame.

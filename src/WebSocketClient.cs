@@ -36,9 +36,9 @@ public class WebSocketClient : MonoBehaviour
     }
 
     /// <summary>
-    /// Retries until connected, with the delay doubling on each failure and capped at _maxDelay, so
-    /// 2s, 4s, 8s, 16s, 30s, 30s and so on. A second call while one is in progress returns at once
-    /// without waiting for it.
+    /// Retries until connected or until Disconnect cancels, with the delay doubling on each failure
+    /// and capped at _maxDelay, so 2s, 4s, 8s, 16s, 30s, 30s and so on. A second call while one is
+    /// in progress returns at once without waiting for it.
     /// </summary>
     public async Task ConnectAsync(string serverAddress)
     {
@@ -48,8 +48,8 @@ public class WebSocketClient : MonoBehaviour
             Debug.Log("Connection attempt already in progress. Skipping.");
             return;
         }
-        // This flag is cleared only on the already-open path or after a successful connect, so a
-        // connect that never succeeds makes every later call return early.
+        // This flag is cleared on the already-open path, after a successful connect or when
+        // Disconnect ends the retries; until then every later call returns early.
         _isConnecting = true;
 
         _serverUri = new Uri(serverAddress);
@@ -77,7 +77,7 @@ public class WebSocketClient : MonoBehaviour
         int delay = _baseDelay;
         bool connected = false;
 
-        while (!connected)
+        while (!connected && !_cts.IsCancellationRequested)
         {
             try
             {
@@ -99,7 +99,7 @@ public class WebSocketClient : MonoBehaviour
                 Debug.Log($"Retrying in {delay / 1000} seconds...");
 
                 // Recreate client if needed after failure
-                if (_client.State == WebSocketState.Aborted || _client.State == WebSocketState.Closed)
+                if (_client != null && (_client.State == WebSocketState.Aborted || _client.State == WebSocketState.Closed))
                 {
                     _client.Dispose();
                     _client = new ClientWebSocket();
@@ -168,27 +168,33 @@ public class WebSocketClient : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads until the socket leaves the Open state. On any exception it reconnects when allowed
-    /// and then ends, because the successful reconnect starts a new loop of its own.
+    /// Reads until the socket leaves the Open state. A message that fails to parse or to be handled
+    /// is logged and skipped. On a receive exception it reconnects when allowed and not cancelled by
+    /// Disconnect, and then ends, because the successful reconnect starts a new loop of its own.
     /// </summary>
     private async Task ReceiveMessagesAsync()
     {
-        // Each message is read in a single receive into 1024 bytes and EndOfMessage is not
-        // checked, so a longer message arrives in pieces that each fail JSON parsing on their own.
+        // A message longer than the 1024-byte buffer is read in pieces and joined up to EndOfMessage.
         var buffer = new ArraySegment<byte>(new byte[1024]);
 
         while (_client != null && _client.State == WebSocketState.Open)
         {
             try
             {
-                WebSocketReceiveResult result = await _client.ReceiveAsync(buffer, _cts.Token);
+                var received = new ArrayBufferWriter<byte>();
+                WebSocketReceiveResult result;
+                do
+                {
+                    result = await _client.ReceiveAsync(buffer, _cts.Token);
+                    received.Write(buffer.AsSpan(0, result.Count));
+                } while (!result.EndOfMessage);
 
                 // Only text frames are handled. A close frame moves the socket out of Open, and
                 // the loop condition ends the loop.
                 switch (result.MessageType)
                 {
                     case WebSocketMessageType.Text:
-                        string message = Encoding.UTF8.GetString(buffer.Array, 0, result.Count);
+                        string message = Encoding.UTF8.GetString(received.WrittenSpan);
                         try
                         {
                             Debug.Log($"Deserialized message: {message}");
@@ -221,6 +227,11 @@ public class WebSocketClient : MonoBehaviour
                             }
                             break;
                         }
+                        catch (Exception handleEx)
+                        {
+                            Debug.LogError($"Error handling message: {handleEx.Message}");
+                            break;
+                        }
 
                 }
             }
@@ -237,7 +248,7 @@ public class WebSocketClient : MonoBehaviour
                 }
 
                 // Attempt to reconnect on WebSocket error
-                if (_autoReconnect && _serverUri != null)
+                if (_autoReconnect && _serverUri != null && !_cts.IsCancellationRequested)
                 {
                     Debug.Log("WebSocket error. Attempting to reconnect...");
                     await ConnectAsync(_serverUri.ToString());
@@ -258,7 +269,7 @@ public class WebSocketClient : MonoBehaviour
                 }
 
                 // Attempt to reconnect on unexpected error
-                if (_autoReconnect && _serverUri != null)
+                if (_autoReconnect && _serverUri != null && !_cts.IsCancellationRequested)
                 {
                     Debug.Log("Unexpected WebSocket error. Attempting to reconnect...");
                     await ConnectAsync(_serverUri.ToString());
@@ -354,9 +365,7 @@ public class WebSocketClient : MonoBehaviour
                             // Close all action windows
                             gameManager.instantiateWindowController.CleanUpActionWindows(); // Clean up any existing action windows
 
-                            // When parentWindow is null, foreach over the null list throws, and
-                            // the catch below only logs it.
-                            foreach (var window in parentWindow?.actionWindows)
+                            foreach (var window in parentWindow?.actionWindows ?? new List<WindowEntity>())
                             {
                                 if (window != null)
                                 {
@@ -482,8 +491,8 @@ public class WebSocketClient : MonoBehaviour
     }
 
     /// <summary>
-    /// Cancels pending socket work and drops the client. Auto-reconnect is left as it is, so a
-    /// receive error raised by the cancel can still start a reconnect.
+    /// Cancels pending socket work and drops the client. The receive loop or connect retries that the
+    /// cancel ends do not reconnect; auto-reconnect is left as it is for later sends.
     /// </summary>
     public void Disconnect()
     {

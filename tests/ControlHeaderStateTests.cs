@@ -18,13 +18,17 @@ public class ControlHeaderStateTests
     {
         using var scene = new Scene();
         var bar = OpenActionWindowBar(scene);
+        var nextBar = scene.OpenActionWindow("Notes", new Vector3(300, 0, 0)).controlWindow.controlWindowUi;
         var appBar = scene.appWindow.controlWindow.controlWindowUi;
         MoveMouse(0, 0);
         Assert.Equal((ControlWindowState.Default, ControlWindowState.Default), (appBar.controlWindowState, bar.controlWindowState));
         MoveMouse(210, 25);
         Assert.Equal(ControlWindowState.Hovered, bar.controlWindowState);
+        // Straight onto the bar beside it.
+        MoveMouse(290, 25);
+        Assert.Equal((ControlWindowState.Default, ControlWindowState.Hovered), (bar.controlWindowState, nextBar.controlWindowState));
         MoveMouse(200, 0);
-        Assert.Equal(ControlWindowState.Default, bar.controlWindowState);
+        Assert.Equal(ControlWindowState.Default, nextBar.controlWindowState);
     }
 
     [Fact]

@@ -24,10 +24,7 @@ public sealed class Scene : IDisposable
 
     public Scene()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = FreePort();
         service = new Service(port);
         Engine.Load(typeof(GameManager).Assembly);
         gameManager = GameObject.FindWithTag("GameManager").GetComponent<GameManager>();
@@ -37,11 +34,29 @@ public sealed class Scene : IDisposable
         Pump(() => service.ClientCount == 1);
     }
 
+    public static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
     /// <summary>Opens an action window of the app window, 100 by 50, with its title as its id.</summary>
     public WindowEntity OpenActionWindow(string title, Vector3 position)
     {
         gameManager.instantiateWindowController.InstantiateActionWindow(title, position, title, "", true, new Vector3(100, 50, 1), null);
         return appWindow.actionWindows[^1];
+    }
+
+    /// <summary>
+    /// Waits for one round trip, an INIT: the service counts the client before the client has read its answer.
+    /// </summary>
+    public void WaitUntilOpen()
+    {
+        Send(Message("app_action", """ "action":"init","id":"open" """));
+        Pump(() => appWindow.websocketId == "open");
     }
 
     public static string Message(string method, string result) =>
