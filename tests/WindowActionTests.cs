@@ -14,14 +14,15 @@ public class WindowActionTests
         scene.Send(Open("Search", "w1", true));
         scene.Send(Open("Search", "w1", true));
         scene.Send(Open("Notes", "w2", true));
-        Scene.Pump(() => scene.SavedActionWindowTitles()?.Length == 2);
-        Assert.Equal(new[] { "Search", "Notes" }, scene.SavedActionWindowTitles());
+        string[] titles = null;
+        Scene.Pump(() => (titles = scene.SavedActionWindowTitles())?.Length == 2);
+        Assert.Equal(new[] { "Search", "Notes" }, titles);
         var search = scene.appWindow.actionWindows[0];
         Assert.Equal((30f, 30f, 0f, 200f), (search.transform.position.x, search.transform.position.y, search.transform.position.z, search.transform.localScale.x));
 
         scene.Send(Open("Search", "w1", false));
-        Scene.Pump(() => scene.SavedActionWindowTitles()?.Length == 1);
-        Assert.Equal(new[] { "Notes" }, scene.SavedActionWindowTitles());
+        Scene.Pump(() => (titles = scene.SavedActionWindowTitles())?.Length == 1);
+        Assert.Equal(new[] { "Notes" }, titles);
         Assert.True(search == null);
         Assert.True(scene.appWindow.actionWindows[0] != null);
     }
