@@ -328,7 +328,7 @@ public class WebSocketClient : MonoBehaviour
     {
         if (response != null && response.Params != null && response.Params.Result != null)
         {
-            string result = response.Params.Result.Title;
+            string title = response.Params.Result.Title;
             string action = response.Params.Result.Action;
             string id = response.Params.Result.Id;
             bool active = response.Params.Result.Active;
@@ -440,7 +440,7 @@ public class WebSocketClient : MonoBehaviour
                         {
                             if (window != null && window.gameObject.activeInHierarchy)
                             {
-                                if (window != parentWindow && result == window.windowSettings.title)
+                                if (window != parentWindow && title == window.windowSettings.title)
                                 {
                                     window.controlWindow.CloseWindow();
                                 }
@@ -453,7 +453,7 @@ public class WebSocketClient : MonoBehaviour
                         bool hasActionWindow = false;
                         foreach (var window in initialActionWindows)
                         {
-                            if (window != null && result == window.windowSettings.title)
+                            if (window != null && title == window.windowSettings.title)
                             {
                                 hasActionWindow = true;
                             }
@@ -469,7 +469,7 @@ public class WebSocketClient : MonoBehaviour
                             var yPos = mouseWorldPositionParallel.y + coordinates[1];
 
                             // Create new window and wait for it to complete
-                            await gameManager.instantiateWindowController.InstantiateActionWindow(result, new Vector3(xPos, yPos, parentWindow.transform.position.z), id, url, true, new Vector3(size[0], size[1], size[2]), contentResolution);
+                            await gameManager.instantiateWindowController.InstantiateActionWindow(title, new Vector3(xPos, yPos, parentWindow.transform.position.z), id, url, true, new Vector3(size[0], size[1], size[2]), contentResolution);
                         }
                     }
 
