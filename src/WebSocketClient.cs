@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using TrackpadHttpResponse;
 using UnityEngine;
-using Task = System.Threading.Tasks.Task;
 
 /// <summary>
 /// Keeps one reconnecting socket to a local service and turns each incoming JSON-RPC message into
@@ -313,7 +312,7 @@ public class WebSocketClient : MonoBehaviour
                 lastProgressPercentage = 0;
             }
         }
-        catch (System.Exception ex)
+        catch (Exception ex)
         {
             Debug.LogError($"Error handling download progress: {ex.Message}");
         }
@@ -464,7 +463,7 @@ public class WebSocketClient : MonoBehaviour
                         if (!hasActionWindow)
                         {
                             // Spawn the window with the parallel position
-                            Vector3 mouseWorldPositionParallel = WindowHelper.GetMouseWorldOnPlane(parentWindow.transform.position.z, gameManager.cameraController.mainCamera); ;
+                            Vector3 mouseWorldPositionParallel = WindowHelper.GetMouseWorldOnPlane(parentWindow.transform.position.z, gameManager.cameraController.mainCamera);
                             var xPos = mouseWorldPositionParallel.x + coordinates[0];
                             var yPos = mouseWorldPositionParallel.y + coordinates[1];
 
