@@ -507,7 +507,7 @@ public class WebSocketClient : MonoBehaviour
         }
     }
 
-    // Add method to enable/disable auto-reconnect
+    // Turns reconnecting after a receive error, and before a send, on or off.
     public void SetAutoReconnect(bool enabled)
     {
         _autoReconnect = enabled;
